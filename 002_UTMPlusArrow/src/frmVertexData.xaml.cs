@@ -15,6 +15,8 @@ using System.Windows.Media;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using dwOpenXML = DocumentFormat.OpenXml;
+using A = DocumentFormat.OpenXml.Drawing;
+using Xdr = DocumentFormat.OpenXml.Drawing.Spreadsheet;
 using Color = System.Windows.Media.Color;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using MessageBox = System.Windows.MessageBox;
@@ -355,6 +357,99 @@ namespace UTMPlusArrow
             // Clearing the ids means a later uncheck will not try to erase the arrows that were
             // just erased.
             _createdIds = null;
+        }
+
+        /// <summary>
+        /// Writes the sides, the area, the perimeter and the center to one worksheet, embeds the
+        /// picture at pngPath beside the table, saves the workbook and opens it with the program
+        /// that the system has for it.
+        /// </summary>
+        private void ExportExcelWithMap(string excelPath, string pngPath)
+        {
+            // Columns A to E hold the table; the columns after them keep the default width, and
+            // every row the default height of 20 px.
+            double[] tableWidths = { 6, 14, 14, 12, 24 };
+            const double defaultWidth = 8.43;
+            const long rowHeightPx = 20, emuPerPx = 9525;
+            const string pictureCell = "G2";
+
+            using (var document = SpreadsheetDocument.Create(excelPath, dwOpenXML.SpreadsheetDocumentType.Workbook))
+            {
+                WorkbookPart workbookPart = document.AddWorkbookPart();
+                WorksheetPart worksheetPart = workbookPart.AddNewPart<WorksheetPart>();
+                var sheetData = new SheetData();
+                var columns = new Columns();
+                for (int i = 0; i < tableWidths.Length; i++)
+                    columns.Append(new Column { Min = (uint)(i + 1), Max = (uint)(i + 1), Width = tableWidths[i], CustomWidth = true });
+                worksheetPart.Worksheet = new Worksheet(columns, sheetData);
+                workbookPart.Workbook = new Workbook(new Sheets(
+                    new Sheet { Id = workbookPart.GetIdOfPart(worksheetPart), SheetId = 1, Name = "Vertex Data" }));
+
+                string[] header = { "#", "X", "Y", "Length", "Border Type" };
+                for (int i = 0; i < header.Length; i++)
+                    WriteCellSimple(sheetData, ((char)('A' + i)).ToString(), 1, header[i]);
+                uint row = 2;
+                foreach (VertexRowData rowData in rowDataList)
+                {
+                    WriteCellSimple(sheetData, "A", row, rowData.Label.ToString());
+                    WriteCellSimple(sheetData, "B", row, rowData.X);
+                    WriteCellSimple(sheetData, "C", row, rowData.Y);
+                    WriteCellSimple(sheetData, "D", row, rowData.Length);
+                    WriteCellSimple(sheetData, "E", row++, rowData.BorderType);
+                }
+
+                // One empty row, then each value beside its label.
+                var summary = new[]
+                {
+                    ("Area", _area.ToString("F2")), ("Perimeter", _perimeter.ToString("F2")),
+                    ("Center X", _centerPoint.X.ToString("F2")), ("Center Y", _centerPoint.Y.ToString("F2")),
+                    ("lat", lat.ToString("F6")), ("lng", lng.ToString("F6"))
+                };
+                foreach (var (label, value) in summary)
+                {
+                    WriteCellSimple(sheetData, "B", ++row, label);
+                    WriteCellSimple(sheetData, "C", row, value);
+                }
+
+                DrawingsPart drawingsPart = worksheetPart.AddNewPart<DrawingsPart>();
+                ImagePart imagePart = drawingsPart.AddImagePart(ImagePartType.Png);
+                using (FileStream png = File.OpenRead(pngPath))
+                    imagePart.FeedData(png);
+                long cx, cy;
+                using (var image = System.Drawing.Image.FromFile(pngPath))
+                {
+                    cx = image.Width * emuPerPx;
+                    cy = image.Height * emuPerPx;
+                }
+
+                // The picture is anchored at pictureCell in its own size. Its position on the sheet
+                // is the width of the columns before that cell and the height of the rows above it.
+                string pictureColumn = GetColumnName(pictureCell);
+                int fromColumn = pictureColumn[0] - 'A';
+                int fromRow = int.Parse(pictureCell.Substring(pictureColumn.Length)) - 1;
+                double leftPx = Enumerable.Range(0, fromColumn)
+                    .Sum(i => ColWidthToPx(i < tableWidths.Length ? tableWidths[i] : defaultWidth));
+
+                drawingsPart.WorksheetDrawing = new Xdr.WorksheetDrawing(new Xdr.OneCellAnchor(
+                    new Xdr.FromMarker(new Xdr.ColumnId(fromColumn.ToString()), new Xdr.ColumnOffset("0"),
+                        new Xdr.RowId(fromRow.ToString()), new Xdr.RowOffset("0")),
+                    new Xdr.Extent { Cx = cx, Cy = cy },
+                    new Xdr.Picture(
+                        new Xdr.NonVisualPictureProperties(
+                            new Xdr.NonVisualDrawingProperties { Id = 2U, Name = "Parcel" },
+                            new Xdr.NonVisualPictureDrawingProperties(new A.PictureLocks { NoChangeAspect = true })),
+                        new Xdr.BlipFill(new A.Blip { Embed = drawingsPart.GetIdOfPart(imagePart) },
+                            new A.Stretch(new A.FillRectangle())),
+                        new Xdr.ShapeProperties(
+                            new A.Transform2D(new A.Offset { X = (long)leftPx * emuPerPx, Y = fromRow * rowHeightPx * emuPerPx },
+                                new A.Extents { Cx = cx, Cy = cy }),
+                            new A.PresetGeometry(new A.AdjustValueList()) { Preset = A.ShapeTypeValues.Rectangle })),
+                    new Xdr.ClientData()));
+                worksheetPart.Worksheet.Append(new DocumentFormat.OpenXml.Spreadsheet.Drawing { Id = worksheetPart.GetIdOfPart(drawingsPart) });
+            }
+
+            // The workbook lies in the temp folder, so it is handed to the user this way.
+            System.Diagnostics.Process.Start(excelPath);
         }
         /// <summary>
         /// This converts a spreadsheet column width into pixels. For example, a width of 10 gives

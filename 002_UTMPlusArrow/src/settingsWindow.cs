@@ -2,7 +2,6 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
-using Autodesk.AutoCAD.GraphicsInterface;
 using System.Windows;
 using Application = System.Windows.Application;
 using Autodesk.AutoCAD.EditorInput;
