@@ -318,7 +318,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public class DocumentCollection
     {
-        public Document MdiActiveDocument { get; set; } = new Document();
+        public Document MdiActiveDocument { get; } = new Document();
     }
 
     public static class Application

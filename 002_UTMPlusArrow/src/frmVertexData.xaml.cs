@@ -403,7 +403,7 @@ namespace UTMPlusArrow
                 {
                     ("Area", _area.ToString("F2")), ("Perimeter", _perimeter.ToString("F2")),
                     ("Center X", _centerPoint.X.ToString("F2")), ("Center Y", _centerPoint.Y.ToString("F2")),
-                    ("lat", lat.ToString("F6")), ("lng", lng.ToString("F6"))
+                    ("Latitude", lat.ToString("F6")), ("Longitude", lng.ToString("F6"))
                 };
                 foreach (var (label, value) in summary)
                 {
