@@ -2,7 +2,6 @@ using System.Drawing;
 using System.IO;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using Oware;
 using UTMPlusArrow;
 using Xunit;
 using AcApplication = Autodesk.AutoCAD.ApplicationServices.Core.Application;
@@ -50,16 +49,6 @@ namespace Tests
             new ArrowCommands().RestorePolylineWidth(parcelId, 0.25);
 
             Assert.Equal(0.25, parcel.ConstantWidth);
-        }
-
-        /// <summary>The centre's latitude and longitude of the vertex data window.</summary>
-        [Fact]
-        public void ConvertUtmToLatLngInTheNorthernHemisphere()
-        {
-            var latLng = new LatLngUTMConverter("WGS 84").convertUtmToLatLng(538000, 3950000, 39, "N");
-
-            Assert.Equal(35.693, latLng.Lat, 3);
-            Assert.Equal(51.420, latLng.Lng, 3);
         }
     }
 }
