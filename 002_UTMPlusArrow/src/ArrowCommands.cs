@@ -121,11 +121,12 @@ namespace UTMPlusArrow
 
                 for (int i = 0; i < points.Count - 1; i++)
                 {
-                    // The side is normalized as frmDraw normalizes it, so that its center is
-                    // exactly the key under which frmDraw saved the side's wall type.
+                    // The side is normalized as frmDraw normalizes it and its center is found by
+                    // frmDraw's own method, so that it is exactly the key under which frmDraw saved
+                    // the side's wall type.
                     var start = new Point3D(points[i].X - offset.X, points[i].Y - offset.Y, 0);
                     var end = new Point3D(points[i + 1].X - offset.X, points[i + 1].Y - offset.Y, 0);
-                    var sideCenter = new Point3D((start.X + end.X) / 2, (start.Y + end.Y) / 2, (start.Z + end.Z) / 2);
+                    Point3D sideCenter = frmDraw.CalculateCenterPoint(start, end);
                     LineData lineData = frmDraw.lineDataList.FirstOrDefault(ld => ld.CenterPoint == sideCenter);
                     if (lineData == null) continue;
 

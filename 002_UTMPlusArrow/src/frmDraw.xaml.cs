@@ -477,7 +477,7 @@ namespace UTMPlusArrow
             helixViewport.Children.Add(highlightedLine);
         }
 
-        private Point3D CalculateCenterPoint(Point3D startPoint, Point3D endPoint)
+        internal static Point3D CalculateCenterPoint(Point3D startPoint, Point3D endPoint)
         {
             double centerX = (startPoint.X + endPoint.X) / 2;
             double centerY = (startPoint.Y + endPoint.Y) / 2;
