@@ -85,6 +85,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         internal DBObject Target { get; }
+
+        public bool IsErased => Target != null && Target.IsErased;
     }
 
     public abstract class DBObject
@@ -118,7 +120,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Math.Abs(vertices.Select((p, i) => p.X * vertices[(i + 1) % vertices.Count].Y - vertices[(i + 1) % vertices.Count].X * p.Y).Sum()) / 2;
 
         public double Length =>
-            Enumerable.Range(0, Closed ? vertices.Count : vertices.Count - 1)
+            Enumerable.Range(0, Closed ? vertices.Count : Math.Max(0, vertices.Count - 1))
                 .Sum(i => GetPoint3dAt(i).DistanceTo(GetPoint3dAt((i + 1) % vertices.Count)));
 
         public Extents3d GeometricExtents =>
@@ -181,9 +183,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public DBObject GetObject(ObjectId id, OpenMode mode) => GetObject(id, mode, false, false);
 
-        /// <summary>An erased object is given back only when openErased is true, else null.</summary>
+        /// <summary>As in AutoCAD, opening an erased object throws unless openErased is true.</summary>
         public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayer) =>
-            id.Target != null && (openErased || !id.Target.IsErased) ? id.Target : null;
+            id.Target != null && !openErased && id.Target.IsErased ? throw new InvalidOperationException("eWasErased") : id.Target;
 
         public void AddNewlyCreatedDBObject(DBObject obj, bool add)
         {

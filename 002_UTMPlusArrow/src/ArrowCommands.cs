@@ -73,12 +73,13 @@ namespace UTMPlusArrow
 
         /// <summary>
         /// Both windows expect the last point to close the ring, so a closed polyline repeats its
-        /// first vertex at the end.
+        /// first vertex at the end. A polyline with no vertices gives an empty list, which the
+        /// windows report.
         /// </summary>
         static List<Point3d> GetPoints(Polyline polyline)
         {
             var points = Enumerable.Range(0, polyline.NumberOfVertices).Select(polyline.GetPoint3dAt).ToList();
-            if (polyline.Closed) points.Add(points[0]);
+            if (polyline.Closed && points.Count > 0) points.Add(points[0]);
             return points;
         }
 

@@ -51,9 +51,10 @@ namespace UTMPlusArrow
 
             // Phase 1: Normalize polyline to XY plane, set Z = 0, and store offsets
             List<Point3D> transformedPoints = ConvertToMedia3D_2D(polylinePoints);
-            double minX = transformedPoints.Min(p => p.X);
-            double minY = transformedPoints.Min(p => p.Y);
-            double minZ = transformedPoints.Min(p => p.Z);
+            // A polyline with no vertices gives a zero offset, so DrawPolylineOnForm can report it.
+            double minX = transformedPoints.DefaultIfEmpty().Min(p => p.X);
+            double minY = transformedPoints.DefaultIfEmpty().Min(p => p.Y);
+            double minZ = transformedPoints.DefaultIfEmpty().Min(p => p.Z);
 
             // Store normalization offsets as a Vector3D
             normalizationOffset = new Vector3D(minX, minY, minZ);
@@ -82,6 +83,9 @@ namespace UTMPlusArrow
                 Color = Colors.Blue,
                 Thickness = Properties.Settings.Default.LineThickness
             };
+            // The outline is the first LinesVisual3D in the viewport, ahead of any saved wall-line
+            // mark redrawn below, so ShowLineLengths finds it.
+            helixViewport.Children.Add(linesVisual3D);
 
             var bounds = GetBounds(polylinePoints);
 
@@ -95,7 +99,7 @@ namespace UTMPlusArrow
 
                 Point3D centerPoint = CalculateCenterPoint(startPoint, endPoint);
                 // Exact Point3D equality, with no tolerance, finds the saved option for this side.
-                // A matching entry redraws its mark before the outline itself is added.
+                // A matching entry redraws its mark.
                 var lineData = lineDataList.FirstOrDefault(ld => ld.CenterPoint == centerPoint);
                 if (lineData != null)
                 {
@@ -117,8 +121,6 @@ namespace UTMPlusArrow
 
                 helixViewport.Children.Add(sphere);
             }
-
-            helixViewport.Children.Add(linesVisual3D);
 
             // Set camera properties
             helixViewport.Camera = new PerspectiveCamera
@@ -277,12 +279,13 @@ namespace UTMPlusArrow
             var mousePosition = e.GetPosition(helixViewport);
             var hitTestResult = VisualTreeHelper.HitTest(helixViewport, mousePosition);
 
-            // Only mesh hits on a LinesVisual3D select a side. Clicks on spheres, arrows or empty
-            // space are ignored. The red highlight is also a LinesVisual3D, so clicking it
-            // resolves to its own single segment.
+            // Only mesh hits on the outline's LinesVisual3D select a side. Clicks on spheres,
+            // arrows, wall-line marks or empty space are ignored. The red highlight is also a
+            // LinesVisual3D, so clicking it resolves to its own single segment.
             if (hitTestResult is RayMeshGeometry3DHitTestResult meshHitResult)
             {
-                if (meshHitResult.VisualHit is LinesVisual3D linesVisual3D)
+                if (meshHitResult.VisualHit is LinesVisual3D linesVisual3D
+                    && !lineArrowsList.Any(l => l.Arrows.Contains(linesVisual3D)))
                 {
                     var closestSegment = FindClosestSegment(linesVisual3D, meshHitResult.PointHit);
                     if (closestSegment != null)
@@ -556,8 +559,8 @@ namespace UTMPlusArrow
 
         private void UpdatePolylineAppearance(double lineThickness, double circleRadius, double arrowSize)
         {
-            // Update all existing lines with the new thickness
-            foreach (var line in helixViewport.Children.OfType<LinesVisual3D>())
+            // Update all existing lines with the new thickness, except the red highlight
+            foreach (var line in helixViewport.Children.OfType<LinesVisual3D>().Where(l => l.Color != Colors.Red))
             {
                 line.Thickness = lineThickness;
             }
@@ -720,10 +723,12 @@ namespace UTMPlusArrow
                 {
                     From = 1,
                     To = 0,
-                    Duration = (Duration)FindResource("AnimationDuration")
+                    Duration = (Duration)FindResource("AnimationDuration"),
+                    FillBehavior = FillBehavior.Stop
                 };
                 // The toolbar collapses only once the fade-out completes, so it stays visible
-                // while fading.
+                // while fading. The opacity then returns to 1, so a side click that shows the
+                // toolbar again without ShowWallTypeMenu leaves it opaque.
                 fadeOut.Completed += (s, e) => WallTypeToolbar.Visibility = Visibility.Collapsed;
                 WallTypeToolbar.BeginAnimation(UIElement.OpacityProperty, fadeOut);
             }

@@ -82,7 +82,7 @@ namespace UTMPlusArrow
             double minY = media3dPoints.Min(p => p.Y);
             double minZ = media3dPoints.Min(p => p.Z);
             normalizationOffset = new Vector3D(minX, minY, minZ);
-            media3dPoints.Add(new Point3D(centerPoint.X, centerPoint.Y, centerPoint.Z));
+            media3dPoints.Add(new Point3D(centerPoint.X, centerPoint.Y, 0));
             // The center is appended after the offset is measured, so NormalizePoints takes its
             // minimum over the corners and the center together. The shift only matches
             // normalizationOffset when the center lies inside the corner bounds, which the click
@@ -231,8 +231,9 @@ namespace UTMPlusArrow
 
                     // The click point is in the shifted viewport space, so normalizationOffset is
                     // added back to get drawing coordinates. For example, an offset of (500000,
-                    // 3500000, 0) and a click at (12.5, 40) give (500012.5, 3500040).
-                    var fixedPoint = new Point3D(clickPoint.Value.X + normalizationOffset.X, clickPoint.Value.Y + normalizationOffset.Y, clickPoint.Value.Z + normalizationOffset.Z);
+                    // 3500000, 0) and a click at (12.5, 40) give (500012.5, 3500040). The view is
+                    // flat, so the center keeps the boundary's elevation.
+                    var fixedPoint = new Point3D(clickPoint.Value.X + normalizationOffset.X, clickPoint.Value.Y + normalizationOffset.Y, _centerPoint.Z);
 
                     _centerPoint = new Autodesk.AutoCAD.Geometry.Point3d(fixedPoint.X, fixedPoint.Y, fixedPoint.Z);
 
@@ -334,7 +335,7 @@ namespace UTMPlusArrow
             }
             _cmds.ExportPolylinePng(Corner1, Corner2, pngPath);
             // Erasing skips ids that are already erased, so arrows removed in the drawing do not
-            // stop the export.
+            // stop the export: opening an erased object with openErased false throws.
             if (tempArrowIds?.Count > 0)
             {
                 var doc = Application.DocumentManager.MdiActiveDocument;
@@ -343,7 +344,7 @@ namespace UTMPlusArrow
                 {
                     foreach (ObjectId id in tempArrowIds)
                     {
-                        if (tr.GetObject(id, OpenMode.ForWrite, false, true) is Entity ent)
+                        if (!id.IsErased && tr.GetObject(id, OpenMode.ForWrite, false, true) is Entity ent)
                             ent.Erase();
                     }
                     tr.Commit();
@@ -524,8 +525,9 @@ namespace UTMPlusArrow
                 {
                     using (var tr = doc.TransactionManager.StartTransaction())
                     {
+                        // Marks already erased in the drawing are skipped, as in the export.
                         foreach (var id in _createdIds)
-                            tr.GetObject(id, OpenMode.ForWrite).Erase();
+                            if (!id.IsErased) tr.GetObject(id, OpenMode.ForWrite).Erase();
                         tr.Commit();
                     }
                 }
