@@ -185,7 +185,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         /// <summary>As in AutoCAD, opening an erased object throws unless openErased is true.</summary>
         public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayer) =>
-            id.Target != null && !openErased && id.Target.IsErased ? throw new InvalidOperationException("eWasErased") : id.Target;
+            !openErased && id.IsErased ? throw new InvalidOperationException("eWasErased") : id.Target;
 
         public void AddNewlyCreatedDBObject(DBObject obj, bool add)
         {
