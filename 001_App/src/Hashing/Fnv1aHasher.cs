@@ -5,9 +5,7 @@ namespace App.Hashing {
             if (value != null) {
                 hash = 2166136261;
                 for (int index = 0; index < value.Length; index++)
-                    checked {
-                        hash = unchecked((uint)((value[index] ^ hash) * 16777619));
-                    }
+                    hash = unchecked((value[index] ^ hash) * 16777619);
             }
             return hash;
         }
