@@ -10,9 +10,9 @@ namespace App.Resources {
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     internal class ImageResources {
         
-        private static global::System.Resources.ResourceManager resourceMan = null;
+        private static global::System.Resources.ResourceManager resourceMan;
         
-        private static global::System.Globalization.CultureInfo resourceCulture = null;
+        private static global::System.Globalization.CultureInfo resourceCulture;
         
         internal ImageResources() {
         }
