@@ -688,50 +688,38 @@ namespace UTMPlusArrow
         }
         private void BtnToggleWallTypeMenu_Click(object sender, RoutedEventArgs e)
         {
-            bool someCondition = true;
-            if (someCondition)
-            {
-                if (WallTypeToolbar.Visibility == Visibility.Visible)
-                    HideWallTypeMenu();
-                else
-                    ShowWallTypeMenu();
-            }
+            if (WallTypeToolbar.Visibility == Visibility.Visible)
+                HideWallTypeMenu();
+            else
+                ShowWallTypeMenu();
         }
 
         private void ShowWallTypeMenu()
         {
-            bool someCondition = true;
-            if (someCondition)
+            WallTypeToolbar.Visibility = Visibility.Visible;
+            DoubleAnimation fadeIn = new DoubleAnimation
             {
-                WallTypeToolbar.Visibility = Visibility.Visible;
-                DoubleAnimation fadeIn = new DoubleAnimation
-                {
-                    From = 0,
-                    To = 1,
-                    Duration = (Duration)FindResource("AnimationDuration")
-                };
-                WallTypeToolbar.BeginAnimation(UIElement.OpacityProperty, fadeIn);
-            }
+                From = 0,
+                To = 1,
+                Duration = (Duration)FindResource("AnimationDuration")
+            };
+            WallTypeToolbar.BeginAnimation(UIElement.OpacityProperty, fadeIn);
         }
 
         private void HideWallTypeMenu()
         {
-            bool someCondition = true;
-            if (someCondition)
+            DoubleAnimation fadeOut = new DoubleAnimation
             {
-                DoubleAnimation fadeOut = new DoubleAnimation
-                {
-                    From = 1,
-                    To = 0,
-                    Duration = (Duration)FindResource("AnimationDuration"),
-                    FillBehavior = FillBehavior.Stop
-                };
-                // The toolbar collapses only once the fade-out completes, so it stays visible
-                // while fading. The opacity then returns to 1, so a side click that shows the
-                // toolbar again without ShowWallTypeMenu leaves it opaque.
-                fadeOut.Completed += (s, e) => WallTypeToolbar.Visibility = Visibility.Collapsed;
-                WallTypeToolbar.BeginAnimation(UIElement.OpacityProperty, fadeOut);
-            }
+                From = 1,
+                To = 0,
+                Duration = (Duration)FindResource("AnimationDuration"),
+                FillBehavior = FillBehavior.Stop
+            };
+            // The toolbar collapses only once the fade-out completes, so it stays visible
+            // while fading. The opacity then returns to 1, so a side click that shows the
+            // toolbar again without ShowWallTypeMenu leaves it opaque.
+            fadeOut.Completed += (s, e) => WallTypeToolbar.Visibility = Visibility.Collapsed;
+            WallTypeToolbar.BeginAnimation(UIElement.OpacityProperty, fadeOut);
         }
         private void BtnToggleLengths_Click(object sender, RoutedEventArgs e)
         {
