@@ -49,7 +49,7 @@ namespace UTMPlusArrow
             // Update the info bar
             AreaPerimeterTextBox.Text = $"Area: {_area:F2} m2, Perimeter: {_perimeter:F2} m";
 
-            // Phase 1: Normalize polyline to XY plane, set Z = 0, and store offsets
+            // Normalize polyline to XY plane, set Z = 0, and store offsets
             List<Point3D> transformedPoints = ConvertToMedia3D_2D(polylinePoints);
             // A polyline with no vertices gives a zero offset, so DrawPolylineOnForm can report it.
             double minX = transformedPoints.DefaultIfEmpty().Min(p => p.X);
@@ -64,7 +64,7 @@ namespace UTMPlusArrow
             List<Point3D> normalizedPoints = NormalizePoints(transformedPoints);
             normalizedPolylinePoints = normalizedPoints;
 
-            // Phase 2: Draw polyline in correct view direction without modification
+            // Draw polyline in correct view direction without modification
             DrawPolylineOnForm(normalizedPoints);
 
             helixViewport.PreviewMouseDown += HelixViewport_PreviewMouseDown;
