@@ -103,8 +103,7 @@ namespace UTMPlusArrow
                 var lineData = lineDataList.FirstOrDefault(ld => ld.CenterPoint == centerPoint);
                 if (lineData != null)
                 {
-                    int tag = lineData.SelectedOption;
-                    DrawArrowAtCenter(startPoint, endPoint, tag);
+                    DrawArrowAtCenter(startPoint, endPoint, lineData.SelectedOption);
                 }
 
                 // Points are added strictly in start/end pairs. FindClosestSegment and
@@ -343,8 +342,7 @@ namespace UTMPlusArrow
             var lineData = lineDataList.FirstOrDefault(ld => ld.CenterPoint == centerPoint);
             if (lineData != null)
             {
-                int selectedOption = lineData.SelectedOption;
-                switch (selectedOption)
+                switch (lineData.SelectedOption)
                 {
                     case 1:
                         radioButton1.IsChecked = true;
@@ -396,8 +394,6 @@ namespace UTMPlusArrow
 
             // Draw the arrow with the tag value
             DrawArrowAtCenter(selectedLineStartPoint, selectedLineEndPoint, tag);
-
-            string radioLabel = (sender as RadioButton).Content.ToString();
         }
 
         private void SaveLineData(Point3D centerPoint, int selectedOption)
