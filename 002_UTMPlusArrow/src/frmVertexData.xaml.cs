@@ -180,10 +180,6 @@ namespace UTMPlusArrow
                 Vector3D normal = new Vector3D(-edgeDir.Y, edgeDir.X, 0);
                 normal.Normalize();
 
-                double circleOffset = Properties.Settings.Default.CircleRadius * 3;
-
-                Point3D circleCenter = pt + (normal * circleOffset);
-
                 Point3D textPos = pt + (normal * textFixedRadius);
 
                 var vertexLabel = new BillboardTextVisual3D
