@@ -303,7 +303,7 @@ namespace UTMPlusArrow
 
                         // Calculate the length
                         double length = closestSegment.Item1.DistanceTo(closestSegment.Item2);
-                        LengthTextBlock.Text = $"Length: {length:F2} m";
+                        LengthTextBox.Text = $"Length: {length:F2} m";
                     }
                 }
             }
