@@ -14,7 +14,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
-using dwOpenXML = DocumentFormat.OpenXml;
+using OpenXml = DocumentFormat.OpenXml;
 using A = DocumentFormat.OpenXml.Drawing;
 using Xdr = DocumentFormat.OpenXml.Drawing.Spreadsheet;
 using Color = System.Windows.Media.Color;
@@ -370,7 +370,7 @@ namespace UTMPlusArrow
             const long rowHeightPx = 20, emuPerPx = 9525;
             const string pictureCell = "G2";
 
-            using (var document = SpreadsheetDocument.Create(excelPath, dwOpenXML.SpreadsheetDocumentType.Workbook))
+            using (var document = SpreadsheetDocument.Create(excelPath, OpenXml.SpreadsheetDocumentType.Workbook))
             {
                 WorkbookPart workbookPart = document.AddWorkbookPart();
                 WorksheetPart worksheetPart = workbookPart.AddNewPart<WorksheetPart>();
