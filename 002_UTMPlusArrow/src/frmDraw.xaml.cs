@@ -32,7 +32,7 @@ namespace UTMPlusArrow
         /// reattaches when a later drawing normalizes to exactly the same midpoint.
         /// </summary>
         public static List<LineData> lineDataList = new List<LineData>();
-        private List<Point3D> normalizedPolylinePoints; // Store this globally in your window class
+        private List<Point3D> normalizedPolylinePoints;
         public static Vector3D normalizationOffset; // Store normalization offsets as a Vector3D
         private List<BillboardTextVisual3D> vertexLabels = new List<BillboardTextVisual3D>();
         private List<BillboardTextVisual3D> lengthLabels = new List<BillboardTextVisual3D>();

@@ -58,7 +58,7 @@ namespace UTMPlusArrow
             _settings.BorderTypes = new ObservableCollection<string>(_borderTypes);
             SettingsProvider.Save(_settings);
 
-            // ✅ Notify the main data window
+            // Notify the main data window
             if (Owner is frmVertexData parent)
                 parent.RefreshBorderTypesFromSettings();
 
